@@ -1,0 +1,16 @@
+using TaleWorlds.MountAndBlade;
+
+namespace CinematicCombat
+{
+	/// <summary>
+	/// Extension methods for use with <see cref="Agent.UsageDirection"/>.
+	/// </summary>
+	internal static class AttackDirectionHelper
+	{
+		/// <returns>True if <paramref name="direction"/> is a horizontal attack.</returns>
+		public static bool IsSeverable2way_LR(this Agent.UsageDirection direction)
+		{
+			return (uint)((int)direction - 2) <= 1;
+		}
+	}
+}
