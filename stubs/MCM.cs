@@ -55,31 +55,18 @@ namespace MCM.Abstractions.Attributes
 
 namespace MCM.Abstractions.Attributes.v2
 {
+    // The slider's range and format only show in the menu.
     public class SettingPropertyFloatingIntegerAttribute : BaseSettingPropertyAttribute
     {
-        public float MinValue { get; }
-        public float MaxValue { get; }
-        public string ValueFormat { get; }
-
         public SettingPropertyFloatingIntegerAttribute(string displayName, float minValue, float maxValue, string valueFormat) : base(displayName)
         {
-            MinValue = minValue;
-            MaxValue = maxValue;
-            ValueFormat = valueFormat;
         }
     }
 
     public class SettingPropertyIntegerAttribute : BaseSettingPropertyAttribute
     {
-        public int MinValue { get; }
-        public int MaxValue { get; }
-        public string ValueFormat { get; }
-
         public SettingPropertyIntegerAttribute(string displayName, int minValue, int maxValue, string valueFormat) : base(displayName)
         {
-            MinValue = minValue;
-            MaxValue = maxValue;
-            ValueFormat = valueFormat;
         }
     }
 

@@ -35,9 +35,10 @@ namespace CinematicCombat.Tests
             Input.HeldKeys.Clear();
             Console.SetOut(Messages);
             CinematicCombatMissionLogic.saveData = new CinematicCombatSaveData();
+            // The defaults, but no chance of a killmove or matched combat unless the test sets one.
             CinematicCombatSettings defaults = new CinematicCombatSettings();
             foreach (PropertyInfo property in typeof(CinematicCombatSettings).GetProperties().Where(p => p.CanWrite))
-                property.SetValue(Settings, property.GetValue(defaults));
+                property.SetValue(Settings, property.Name.EndsWith("Chance") ? 0f : property.GetValue(defaults));
 
             Mission = mission ?? new Mission("battle_terrain_a") { IsFieldBattle = true };
             XElement subModule = XElement.Load(Path.Combine(AppContext.BaseDirectory, "SubModule.xml")).Element("SubModules").Element("SubModule");

@@ -51,7 +51,6 @@ namespace CinematicCombat.Tests
         {
             Battle battle = new Battle();
             Battle.Settings.FieldBattleMatchedCombatChance = 1f;
-            Battle.Settings.FieldBattleKillmoveChance = 0f;
             Agent enemy = battle.Enemy(100f, 1.2f);
             Input.HeldKeys.Add(InputKey.LeftMouseButton);
 
