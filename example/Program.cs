@@ -106,7 +106,7 @@ namespace Example
             }
             Camera camera = _screen.CustomCamera;
             if (Changed(ref _camera, camera != null))
-                Log(camera != null ? "cinematic camera set at " + Format(camera.Position) + ", looking at " + Format(camera.Position + camera.Frame.rotation.f)
+                Log(camera != null ? "cinematic camera set at " + Format(camera.Position) + ", looking along " + Format(camera.Frame.rotation.f) + " to the player's chest"
                     : "cinematic camera released, the combat camera takes its last frame at " + Format(_screen.CombatCamera.Position));
             float speed;
             if (Changed(ref _slowMotion, _mission.GetRequestedTimeSpeed(213, out speed)))
