@@ -74,8 +74,8 @@ namespace Example
             Agent agent = _mission.SpawnAgent(team, new Vec3(0f, y, 0f), new Vec2(0f, isMainAgent ? 1f : -1f), isMainAgent);
             agent.EquipWeapon(EquipmentIndex.Weapon0, WeaponClass.TwoHandedSword);
             agent.Health = health;
-            Print(agent, (isMainAgent ? "spawns: " : "spawns " + y + " m ahead of the player, facing it: ") + Describe(agent));
             Seen[agent] = Describe(agent);
+            Print(agent, (isMainAgent ? "spawns: " : "spawns " + y + " m ahead of the player, facing it: ") + Seen[agent]);
             return agent;
         }
 

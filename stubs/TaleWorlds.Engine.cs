@@ -84,31 +84,34 @@ namespace TaleWorlds.Engine
         }
     }
 
+    // Gives each name the engine is asked for an id of its own.
+    internal class NameIds
+    {
+        private readonly List<string> _names = new List<string>();
+
+        public int Get(string name)
+        {
+            if (!_names.Contains(name))
+                _names.Add(name);
+            return _names.IndexOf(name);
+        }
+    }
+
     public class SoundEvent
     {
-        private static readonly List<string> EventNames = new List<string>();
+        private static readonly NameIds EventIds = new NameIds();
 
         public int EventId { get; private set; }
 
-        public static int GetEventIdFromString(string eventName)
-        {
-            if (!EventNames.Contains(eventName))
-                EventNames.Add(eventName);
-            return EventNames.IndexOf(eventName);
-        }
+        public static int GetEventIdFromString(string eventName) => EventIds.Get(eventName);
 
         public static SoundEvent CreateEvent(int soundEventId, Scene scene) => new SoundEvent { EventId = soundEventId };
     }
 
     public static class ParticleSystemManager
     {
-        private static readonly List<string> ParticleSystemNames = new List<string>();
+        private static readonly NameIds ParticleSystemIds = new NameIds();
 
-        public static int GetRuntimeIdByName(string particleSystemName)
-        {
-            if (!ParticleSystemNames.Contains(particleSystemName))
-                ParticleSystemNames.Add(particleSystemName);
-            return ParticleSystemNames.IndexOf(particleSystemName);
-        }
+        public static int GetRuntimeIdByName(string particleSystemName) => ParticleSystemIds.Get(particleSystemName);
     }
 }

@@ -18,7 +18,7 @@ namespace TaleWorlds.Library
         public float Y => y;
 
         public Vec3 ToVec3() => new Vec3(x, y, 0f);
-        public float Distance(Vec2 v) => (float)Math.Sqrt((x - v.x) * (x - v.x) + (y - v.y) * (y - v.y));
+        public float Distance(Vec2 v) => ToVec3().Distance(v.ToVec3());
         public static Vec2 operator -(Vec2 v) => new Vec2(-v.x, -v.y);
     }
 

@@ -95,9 +95,10 @@ namespace CinematicCombat.Tests
         public void Run(float seconds) => RunUntil(() => false, seconds);
 
         // The two-handed killmove on an enemy at 50 HP, started after the chance roll.
-        public static Battle StartKillmove(Mission mission = null)
+        public static Battle StartKillmove(Mission mission = null, bool cinematicCamera = true)
         {
             Battle battle = new Battle(mission);
+            Settings.EnableCinematicCamera = cinematicCamera;
             Settings.FieldBattleKillmoveChance = 1f;
             Settings.SiegeBattleKillmoveChance = 1f;
             battle.Enemy(50f);

@@ -119,12 +119,7 @@ namespace CinematicCombat.Tests
         [Fact]
         public void CinematicCamera_OffKeepsTheCombatCamera()
         {
-            Battle battle = new Battle();
-            Battle.Settings.EnableCinematicCamera = false;
-            Battle.Settings.FieldBattleKillmoveChance = 1f;
-            battle.Enemy(50f);
-            Input.HeldKeys.Add(InputKey.LeftMouseButton);
-            Assert.True(battle.RunUntil(() => battle.Action(battle.Player) != "act_none"));
+            Battle battle = Battle.StartKillmove(cinematicCamera: false);
             Assert.False(battle.RunUntil(() => battle.Screen.CustomCamera != null, 2f));
         }
 
