@@ -13,9 +13,9 @@ namespace CinematicCombat
         {
             Affected = affected;
             Executor = executor;
-            if (executor != null && executor != Agent.Main && executor.IsActive() && affected.Position.Distance(executor.Position) <= 1.8f && executor.IsEnemyOf(affected))
+            if (executor != null && executor != Agent.Main && executor.IsActive() && (affected == null || affected.Position.Distance(executor.Position) <= 1.8f && executor.IsEnemyOf(affected)))
             {
-                if (!executor.WieldedWeapon.IsEmpty && !executor.GetCurrentAction(1).Name.Contains("mercykill") && !executor.HasMount && !executor.GetCurrentAction(0).Name.Contains("climb_") && !executor.IsUsingGameObject && !(affected.IsUsingGameObject))
+                if (affected != null && !executor.WieldedWeapon.IsEmpty && !executor.GetCurrentAction(1).Name.Contains("mercykill") && !executor.HasMount && !executor.GetCurrentAction(0).Name.Contains("climb_") && !executor.IsUsingGameObject && !(affected.IsUsingGameObject))
                 {
                     if ((!executor.WieldedWeapon.IsEmpty && executor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Bow) || executor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Crossbow)
                     {
