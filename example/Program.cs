@@ -50,7 +50,8 @@ namespace Example
             Input.HeldKeys.Add(InputKey.LeftMouseButton);
             RunUntil(() => !first.IsActive(), 10f);
             Input.HeldKeys.Clear();
-            RunUntil(() => false, 2f);
+            RunUntil(() => player.GetCurrentAction(1).Name == "act_none", 5f);
+            RunUntil(() => false, 1f);
 
             Console.WriteLine("\n== Bleedout and mercy kill: an ordinary blow leaves an enemy at 3 HP, then F ==");
             settings.FieldBattleKillmoveChance = 0f;

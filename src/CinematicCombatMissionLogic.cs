@@ -46,6 +46,7 @@ namespace CinematicCombat
         public bool startedActionCam = false;
 
         float slowMotionTime;
+        float lastActionProgress;
 
         protected int DynamicNavmeshId;
 
@@ -245,7 +246,7 @@ namespace CinematicCombat
             {
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("combat_training"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.15 && Agent.Main.GetCurrentActionProgress(1) <= 0.155)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.15 && lastActionProgress < 0.15)
                     {
                         CinematicCombatMissionLogic.saveData.cinematicAnimation = false;
                     }
@@ -266,6 +267,7 @@ namespace CinematicCombat
             }
             if (list.Count > 0)
             {
+                list = new List<Agent> { list.GetRandomElement() };
                 CinematicCombatMissionLogic.saveData.cinematicAnimation = false;
                 CinematicCombatMissionLogic.saveData.cinematicAnimationKillmove = false;
 
@@ -306,7 +308,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_rotatedexecutioneridle"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.46 && Agent.Main.GetCurrentActionProgress(1) <= 0.47)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.46 && lastActionProgress < 0.46)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -324,7 +326,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_map_attack_1h_spear_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.46 && Agent.Main.GetCurrentActionProgress(1) <= 0.47)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.46 && lastActionProgress < 0.46)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -342,7 +344,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_blocked_slashleft_staff_balanced_left_stance_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.46 && Agent.Main.GetCurrentActionProgress(1) <= 0.47)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.46 && lastActionProgress < 0.46)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -360,7 +362,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_anim_shield_bash_execution_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && Agent.Main.GetCurrentActionProgress(1) <= 0.51)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && lastActionProgress < 0.5)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -377,7 +379,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_blocked_slashleft_1h_left_stance_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && Agent.Main.GetCurrentActionProgress(1) <= 0.51)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && lastActionProgress < 0.5)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -394,7 +396,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_blocked_slashright_2h_balanced_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && Agent.Main.GetCurrentActionProgress(1) <= 0.51)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && lastActionProgress < 0.5)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -411,7 +413,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_blocked_slashright_staff_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && Agent.Main.GetCurrentActionProgress(1) <= 0.51)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && lastActionProgress < 0.5)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -428,7 +430,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_kick_right_leg_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.9 && Agent.Main.GetCurrentActionProgress(1) <= 0.95)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.9 && lastActionProgress < 0.9)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -445,7 +447,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_map_attack_1h_1_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.56 && Agent.Main.GetCurrentActionProgress(1) <= 0.57)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.56 && lastActionProgress < 0.56)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -462,7 +464,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_map_attack_1h_2_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.3 && Agent.Main.GetCurrentActionProgress(1) <= 0.31)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.3 && lastActionProgress < 0.3)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -479,7 +481,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_map_attack_1h_3_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.3 && Agent.Main.GetCurrentActionProgress(1) <= 0.31)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.3 && lastActionProgress < 0.3)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -496,7 +498,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_map_attack_2h_1_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && Agent.Main.GetCurrentActionProgress(1) <= 0.51)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && lastActionProgress < 0.5)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -513,7 +515,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_map_attack_2h_2_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.1 && Agent.Main.GetCurrentActionProgress(1) <= 0.11)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.1 && lastActionProgress < 0.1)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -530,7 +532,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_combat_360_killmove_custom") || Agent.Main.GetCurrentAction(1).Name.Contains("act_combat_360_killmove_oh_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && Agent.Main.GetCurrentActionProgress(1) <= 0.51)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.5 && lastActionProgress < 0.5)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(1f);
@@ -541,7 +543,7 @@ namespace CinematicCombat
                         Mission.TimeSpeedRequest timeSpeedrequest = new Mission.TimeSpeedRequest(0.25f, 213);
                         Mission.Current.AddTimeSpeedRequest(timeSpeedrequest);
                     }
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.85 && Agent.Main.GetCurrentActionProgress(1) <= 0.86)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.85 && lastActionProgress < 0.85)
                     {
                         list.GetRandomElement().RegisterBlow(blow, ref collisionData);
                         list.Clear();
@@ -551,7 +553,7 @@ namespace CinematicCombat
 
                 if (Agent.Main.GetCurrentAction(1).Name.Contains("act_combat_slice_knee_killmove_custom") || Agent.Main.GetCurrentAction(1).Name.Contains("act_combat_slice_knee_killmove_oh_custom"))
                 {
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.4 && Agent.Main.GetCurrentActionProgress(1) <= 0.41)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.4 && lastActionProgress < 0.4)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(0.5f);
@@ -559,7 +561,7 @@ namespace CinematicCombat
                         Mission.Current.Scene.CreateBurstParticle(ParticleSystemManager.GetRuntimeIdByName("psys_game_blood_sword_enter"), neckBoneFrame);
                         list.GetRandomElement().CreateBloodBurstAtLimb(list.GetRandomElement().Monster.LeftFootIkTipBoneIndex, 0f);
                     }
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.7 && Agent.Main.GetCurrentActionProgress(1) <= 0.71)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.7 && lastActionProgress < 0.7)
                     {
                         MatrixFrame frame = list.GetRandomElement().Frame;
                         frame = frame.Elevate(0.8f);
@@ -569,13 +571,14 @@ namespace CinematicCombat
                         Mission.TimeSpeedRequest timeSpeedrequest = new Mission.TimeSpeedRequest(0.25f, 213);
                         Mission.Current.AddTimeSpeedRequest(timeSpeedrequest);
                     }
-                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.77 && Agent.Main.GetCurrentActionProgress(1) <= 0.78)
+                    if (Agent.Main.GetCurrentActionProgress(1) >= 0.77 && lastActionProgress < 0.77)
                     {
                         list.GetRandomElement().RegisterBlow(blow2, ref collisionData2);
                         list.Clear();
                     }
                 }
             }
+            lastActionProgress = Agent.Main != null ? Agent.Main.GetCurrentActionProgress(1) : 0f;
         }
 
         public void CinematicCombatCreateCollisionBox()

@@ -94,16 +94,22 @@ namespace CinematicCombat.Tests
 
         public void Run(float seconds) => RunUntil(() => false, seconds);
 
-        // The two-handed killmove on an enemy at 50 HP, started after the chance roll.
-        public static Battle StartKillmove(Mission mission = null, bool cinematicCamera = true)
+        // The two-handed killmove on an enemy at 50 HP, started after the chance roll; started again
+        // in a new mission until the player plays the action asked for (any, if null).
+        public static Battle StartKillmove(Func<Mission> mission = null, bool cinematicCamera = true, string action = "act_combat_slice_knee_killmove_custom")
         {
-            Battle battle = new Battle(mission);
-            Settings.EnableCinematicCamera = cinematicCamera;
-            Settings.FieldBattleKillmoveChance = 1f;
-            Settings.SiegeBattleKillmoveChance = 1f;
-            battle.Enemy(50f);
-            Input.HeldKeys.Add(InputKey.LeftMouseButton);
-            Assert.True(battle.RunUntil(() => battle.Action(battle.Player) != "act_none"));
+            Battle battle;
+            do
+            {
+                battle = new Battle(mission?.Invoke());
+                Settings.EnableCinematicCamera = cinematicCamera;
+                Settings.FieldBattleKillmoveChance = 1f;
+                Settings.SiegeBattleKillmoveChance = 1f;
+                battle.Enemy(50f);
+                Input.HeldKeys.Add(InputKey.LeftMouseButton);
+                Assert.True(battle.RunUntil(() => battle.Action(battle.Player) != "act_none"));
+            }
+            while (action != null && battle.Action(battle.Player) != action);
             return battle;
         }
 

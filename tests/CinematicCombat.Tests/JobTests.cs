@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using TaleWorlds.Core;
 using TaleWorlds.Engine;
@@ -44,6 +46,36 @@ namespace CinematicCombat.Tests
             Assert.True(battle.RunUntil(() => !enemy.IsActive()));
             Assert.True(battle.RunUntil(() => battle.TimeSpeed == null));
             Assert.InRange(battle.Mission.CurrentTime - slowedAt, 0.5f, 0.6f);
+
+            // Every two-handed killmove is drawn in time.
+            var killmoves = new HashSet<string>();
+            for (int attempt = 0; attempt < 200 && killmoves.Count < 8; attempt++)
+            {
+                Battle started = Battle.StartKillmove(action: null);
+                killmoves.Add(started.Action(started.Player));
+            }
+            Assert.Equal(8, killmoves.Count);
+
+            // At 28 frames a second the strike still lands.
+            battle = Battle.StartKillmove();
+            enemy = battle.Mission.Agents[1];
+            for (int frame = 0; frame < 100 && enemy.IsActive(); frame++)
+                battle.Mission.Tick(1f / 28);
+            Assert.False(enemy.IsActive());
+
+            // With other enemies still in their matched combat, the blow is aimed at the enemy it lands on.
+            battle = Battle.StartKillmove(action: "act_map_attack_2h_1_custom");
+            BlowLog blows = new BlowLog();
+            battle.Mission.AddMissionBehavior(blows);
+            for (int i = 0; i < 9; i++)
+            {
+                Agent bystander = battle.Spawn(battle.Enemies, -3f - i, 1f, WeaponClass.OneHandedSword);
+                bystander.SetMovementDirection(new Vec2((float)Math.Cos(i), (float)Math.Sin(i)));
+                bystander.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_b_custom"));
+            }
+            battle.Run(1.5f);
+            Assert.NotEmpty(blows.AimedAtTheAgentHit);
+            Assert.DoesNotContain(false, blows.AimedAtTheAgentHit);
         }
 
         [Fact]
@@ -193,12 +225,25 @@ namespace CinematicCombat.Tests
             Assert.True(battle.RunUntil(() => !enemy.IsActive(), 0.04f));
         }
 
+        // The same camera until the action ends, then none.
         private static void AssertReleasedWhenTheActionEnds(Battle battle)
         {
-            Camera last = null;
-            Assert.True(battle.RunUntil(() => (last = battle.Screen.CustomCamera ?? last) != null && battle.Screen.CustomCamera == null));
+            Camera camera = battle.Screen.CustomCamera;
+            Assert.True(battle.RunUntil(() => battle.Screen.CustomCamera != camera));
+            Assert.Null(battle.Screen.CustomCamera);
             Assert.Equal("act_none", battle.Action(battle.Player));
-            Assert.Equal(last.Position, battle.Screen.CombatCamera.Position);
+            Assert.Equal(camera.Position, battle.Screen.CombatCamera.Position);
+        }
+
+        private class BlowLog : MissionLogic
+        {
+            public readonly List<bool> AimedAtTheAgentHit = new List<bool>();
+
+            public override void OnAgentHit(Agent affectedAgent, Agent affectorAgent, in MissionWeapon affectorWeapon, in Blow blow, in AttackCollisionData attackCollisionData)
+            {
+                Vec2 direction = affectedAgent.GetMovementDirection();
+                AimedAtTheAgentHit.Add(blow.GlobalPosition == affectedAgent.Position && blow.SwingDirection.X == direction.X - 100 && blow.SwingDirection.Y == direction.Y - 100);
+            }
         }
     }
 }

@@ -149,7 +149,7 @@ namespace CinematicCombat.Tests
         [Fact]
         public void CollisionBox_GrowsOnlyToOneAndAHalfOutsideFieldBattles()
         {
-            Battle battle = Battle.StartKillmove(new Mission("siege_town") { IsSiegeBattle = true });
+            Battle battle = Battle.StartKillmove(() => new Mission("siege_town") { IsSiegeBattle = true });
             battle.Run(1f);
             Assert.InRange(battle.Entity("coliisionPrefab_Final").GetFrame().GetScale().X, 1.5f, 1.52f);
         }

@@ -66,7 +66,7 @@ namespace CinematicCombat
 
 		private void SetupCamera()
 		{
-			_cinematiccamera = Camera.CreateCamera();
+			_cinematiccamera = _cinematiccamera ?? Camera.CreateCamera();
 			var additiveCamera = base.MissionScreen.CombatCamera;
 			if (additiveCamera != null)
 			{

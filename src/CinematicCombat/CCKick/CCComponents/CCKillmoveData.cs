@@ -33,7 +33,7 @@ namespace CinematicCombat
                     if (!Agressor.GetCurrentAction(1).Name.Contains("rotatedexecutioneridle") && !Agressor.GetCurrentAction(1).Name.Contains("_custom") && (Agressor.WieldedWeapon.CurrentUsageItem.IsTwoHanded && Affected.IsHuman && !Affected.HasMount && !Agressor.HasMount && !Affected.IsUsingGameObject && !Agressor.IsUsingGameObject && !Agressor.GetCurrentAction(0).Name.Contains("climb_" ) && !Affected.GetCurrentAction(1).Name.Contains("knockdown" ) && !Affected.GetCurrentAction(0).Name.Contains("climb_" )))
                     {
                         Random rand0 = new Random();
-                        int r0 = 8;
+                        int r0 = rand0.Next(1, 9);
                         bool Polearm = Agressor.WieldedWeapon.CurrentUsageItem.IsPolearm;
                         bool hh = Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.TwoHandedAxe || Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.TwoHandedMace;
                         if (r0 == 1 && !Polearm)
