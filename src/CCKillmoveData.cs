@@ -32,46 +32,46 @@ namespace CinematicCombat
                 {
                     if (!Agressor.GetCurrentAction(1).Name.Contains("rotatedexecutioneridle") && !Agressor.GetCurrentAction(1).Name.Contains("_custom") && (Agressor.WieldedWeapon.CurrentUsageItem.IsTwoHanded && Affected.IsHuman && !Affected.HasMount && !Agressor.HasMount && !Affected.IsUsingGameObject && !Agressor.IsUsingGameObject && !Agressor.GetCurrentAction(0).Name.Contains("climb_" ) && !Affected.GetCurrentAction(1).Name.Contains("knockdown" ) && !Affected.GetCurrentAction(0).Name.Contains("climb_" )))
                     {
-                        Random rand0 = new Random();
-                        int r0 = rand0.Next(1, 9);
+                        Random random = new Random();
+                        int killmove = random.Next(1, 9);
                         bool Polearm = Agressor.WieldedWeapon.CurrentUsageItem.IsPolearm;
-                        bool hh = Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.TwoHandedAxe || Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.TwoHandedMace;
-                        if (r0 == 1 && !Polearm)
+                        bool isAxeOrMace = Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.TwoHandedAxe || Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.TwoHandedMace;
+                        if (killmove == 1 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_rotatedexecutioneridle"), true, 0, 0, 1, -0.2f, 0.4f, 0, true, 1.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 2 && !Polearm)
+                        if (killmove == 2 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_blocked_slashleft_staff_balanced_left_stance_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 3 && !Polearm)
+                        if (killmove == 3 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_blocked_slashright_2h_balanced_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 4 && !Polearm)
+                        if (killmove == 4 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_blocked_slashright_staff_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 5 && !Polearm)
+                        if (killmove == 5 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_map_attack_2h_1_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 6 && !Polearm)
+                        if (killmove == 6 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_map_attack_2h_2_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 7 && !Polearm && !hh && settings.SpinKillMove)
+                        if (killmove == 7 && !Polearm && !isAxeOrMace && settings.SpinKillMove)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_combat_360_killmove_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_360_killmove_death_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 8 && !Polearm)
+                        if (killmove == 8 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_combat_slice_knee_killmove_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_slice_knee_killmove_death_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
@@ -83,46 +83,46 @@ namespace CinematicCombat
                 {
                     if (Input.IsPressed(InputKey.LeftMouseButton) && !Agressor.GetCurrentAction(1).Name.Contains("_custom") && Agressor.WieldedWeapon.CurrentUsageItem.IsOneHanded)
                     {
-                        Random rand0 = new Random();
-                        int r0 = rand0.Next(1, 9);
+                        Random random = new Random();
+                        int killmove = random.Next(1, 9);
 
                         bool Polearm = Agressor.WieldedWeapon.CurrentUsageItem.IsPolearm;
-                        bool hh = Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.OneHandedAxe || Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Mace;
+                        bool isAxeOrMace = Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.OneHandedAxe || Agressor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Mace;
 
                         bool ShieldEquipment = Agressor.WieldedOffhandWeapon.CurrentUsageItem != null && Agressor.WieldedOffhandWeapon.CurrentUsageItem.IsShield;
 
-                        if (r0 == 1 && !hh)
+                        if (killmove == 1 && !isAxeOrMace)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_map_attack_1h_spear_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 2)
+                        if (killmove == 2)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_anim_shield_bash_execution_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_a_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 3 && !Polearm)
+                        if (killmove == 3 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_blocked_slashleft_1h_left_stance_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 4 && !Polearm)
+                        if (killmove == 4 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_map_attack_1h_1_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 5 && !Polearm)
+                        if (killmove == 5 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_map_attack_1h_2_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_a_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 6 && !Polearm)
+                        if (killmove == 6 && !Polearm)
                         {
                             Agressor.SetActionChannel(1, ActionIndexCache.Create("act_map_attack_1h_3_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_training_char_f_custom_oh"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
                         Affected.SetLookAgent(Agressor);
-                        if (r0 == 7 && !Polearm && !hh && settings.SpinKillMove)
+                        if (killmove == 7 && !Polearm && !isAxeOrMace && settings.SpinKillMove)
                         {
                             if (!ShieldEquipment)
                             {
@@ -134,7 +134,7 @@ namespace CinematicCombat
                             }
                             Affected.SetActionChannel(1, ActionIndexCache.Create("act_combat_360_killmove_death_custom"), true, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
                         }
-                        if (r0 == 8 && !Polearm)
+                        if (killmove == 8 && !Polearm)
                         {
                             if (!ShieldEquipment)
                             {

@@ -10,7 +10,7 @@ namespace CinematicCombat
 {
     public class CCKnockdownData : MissionLogic
     {
-        public static readonly ActionIndexCache[] kockdownAnims = new ActionIndexCache[]
+        public static readonly ActionIndexCache[] knockdownAnims = new ActionIndexCache[]
         {
             ActionIndexCache.Create("act_combat_knockdown_1"),
             ActionIndexCache.Create("act_combat_knockdown_2"),
@@ -35,7 +35,7 @@ namespace CinematicCombat
                 {
                     DropAllWeapons(affectedAgent);
                 }
-                affectedAgent.SetActionChannel(1, kockdownAnims[MBRandom.RandomInt(0, 5)], false, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
+                affectedAgent.SetActionChannel(1, knockdownAnims[MBRandom.RandomInt(0, 5)], false, 0, 0, 1, -0.2f, 0.4f, 0, false, -0.2f);
             }
         }
 

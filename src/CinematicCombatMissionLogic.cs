@@ -117,9 +117,9 @@ namespace CinematicCombat
 
                 if (playerIsOnFoot)
                 {
-                    CCHideUI();
+                    CCRestoreMortality();
                     CinematicCombatFinishAnimation();
-                    CinematicCombatKockdownSystem();
+                    CinematicCombatKnockdownSystem();
                 }
 
                 float timeSpeed = Mission.Current.CurrentTime;
@@ -224,12 +224,12 @@ namespace CinematicCombat
             float random = MBRandom.RandomFloat;
         }
 
-        public void CCHideUI()
+        public void CCRestoreMortality()
         {
-            bool isCinematicAnimationPlaying = Agent.Main != null && !Agent.Main.GetCurrentAction(1).Name.Contains("rotatedexecutioneridle") 
+            bool noCinematicAnimationPlaying = Agent.Main != null && !Agent.Main.GetCurrentAction(1).Name.Contains("rotatedexecutioneridle") 
                 && !Agent.Main.GetCurrentAction(1).Name.Contains("_custom");
 
-            if (isCinematicAnimationPlaying)
+            if (noCinematicAnimationPlaying)
             {
                 foreach (Agent aa in Mission.Current.Agents)
                 {
@@ -645,10 +645,10 @@ namespace CinematicCombat
             }
         }
 
-        public void CinematicCombatKockdownSystem()
+        public void CinematicCombatKnockdownSystem()
         {
             List<Agent> list = new List<Agent>();
-            CCMissionView cCMissionView = CCMissionView.Instance;
+            CCMissionView missionView = CCMissionView.Instance;
 
             CinematicCombatSettings set = MCM.Abstractions.Base.Global.GlobalSettings<CinematicCombatSettings>.Instance;
 
@@ -700,7 +700,7 @@ namespace CinematicCombat
 
                         if (!Agent.Main.GetCurrentAction(1).Name.Contains("mercykill") && !Agent.Main.HasMount)
                         {
-                            cCMissionView.ActivateNemesis(Agent.Main, 1);
+                            missionView.ActivateNemesis(Agent.Main, 1);
                         }
 
                         if (Agent.Main.GetCurrentAction(1).Name.Contains("mercykill")
