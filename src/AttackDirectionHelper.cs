@@ -8,9 +8,9 @@ namespace CinematicCombat
 	internal static class AttackDirectionHelper
 	{
 		/// <returns>True if <paramref name="direction"/> is a horizontal attack.</returns>
-		public static bool IsSeverable2way_LR(this Agent.UsageDirection direction)
+		public static bool IsHorizontalAttack(this Agent.UsageDirection direction)
 		{
-			return (uint)((int)direction - 2) <= 1;
+			return direction == Agent.UsageDirection.AttackLeft || direction == Agent.UsageDirection.AttackRight;
 		}
 	}
 }
