@@ -30,14 +30,14 @@ namespace CinematicCombat
         private float _lastTick = 0.0f;
         private const float OCCASIONAL_TICK = 2f;
 
-        private float _lastTick2 = 0.0f;
-        private const float OCCASIONAL_TICK2 = 4f;
+        private float _lastMatchedCombatRoll = 0.0f;
+        private const float MATCHED_COMBAT_ROLL_INTERVAL = 4f;
 
-        private float _lastTick3 = 0.0f;
-        private const float OCCASIONAL_TICK3 = 4f;
+        private float _lastKillmoveRoll = 0.0f;
+        private const float KILLMOVE_ROLL_INTERVAL = 4f;
 
-        private float _lastTick4 = 0.0f;
-        private const float OCCASIONAL_TICK4 = 1.2F;
+        private float _lastActionCamReset = 0.0f;
+        private const float ACTION_CAM_RESET_INTERVAL = 1.2F;
 
         double _triggerTime = 0.0;
 
@@ -54,17 +54,7 @@ namespace CinematicCombat
 
         public override void OnMissionTick(float dt)
         {
-            float lastActionTick = this._lastTick;
             float time = Mission.Current.CurrentTime;
-
-            float lastOccasionalTick = this._lastTick2;
-            float time2 = Mission.Current.CurrentTime;
-
-            float lastOccasionalTick2 = this._lastTick3;
-
-            float occasionalTickInterval = OCCASIONAL_TICK;
-            float occasionalTickInterval2 = OCCASIONAL_TICK2;
-            float occasionalTickInterval3 = OCCASIONAL_TICK3;
 
             bool playCinematicAnimation = CinematicCombatMissionLogic.saveData.cinematicAnimation;
             bool playCinematicAnimationKillmove = CinematicCombatMissionLogic.saveData.cinematicAnimationKillmove;
@@ -82,7 +72,7 @@ namespace CinematicCombat
                     StartShieldTauntLogic();
                 }
 
-                if (occasionalTickInterval < time - lastActionTick)
+                if (OCCASIONAL_TICK < time - this._lastTick)
                 {
                     this._lastTick = Mission.Current.CurrentTime;
                 }
@@ -99,15 +89,15 @@ namespace CinematicCombat
                     playCinematicAnimationKillmove = false;
                 }
 
-                if ((occasionalTickInterval2 < time - lastOccasionalTick) && playCinematicAnimation == false)
+                if ((MATCHED_COMBAT_ROLL_INTERVAL < time - this._lastMatchedCombatRoll) && playCinematicAnimation == false)
                 {
-                    this._lastTick2 = Mission.Current.CurrentTime;
+                    this._lastMatchedCombatRoll = Mission.Current.CurrentTime;
                     CinematicCombatResetPossibility();
                 }
 
-                if ((occasionalTickInterval3 < time2 - lastOccasionalTick2) && playCinematicAnimationKillmove == false)
+                if ((KILLMOVE_ROLL_INTERVAL < time - this._lastKillmoveRoll) && playCinematicAnimationKillmove == false)
                 {
-                    this._lastTick3 = Mission.Current.CurrentTime;
+                    this._lastKillmoveRoll = Mission.Current.CurrentTime;
                     CinematicCombatResetKillmovePossibility();
                 }
 
@@ -122,9 +112,7 @@ namespace CinematicCombat
                     CinematicCombatKnockdownSystem();
                 }
 
-                float timeSpeed = Mission.Current.CurrentTime;
-
-                bool isTimeSpeedInRequest = base.Mission.GetRequestedTimeSpeed(213, out timeSpeed) && Mission.Current.CurrentTime >= slowMotionTime;
+                bool isTimeSpeedInRequest = base.Mission.GetRequestedTimeSpeed(213, out _) && Mission.Current.CurrentTime >= slowMotionTime;
 
                 if (isTimeSpeedInRequest)
                 {
@@ -155,7 +143,7 @@ namespace CinematicCombat
                 float num = a.GetInteractionDistanceToUsable(base.Mission.MainAgent) + 3f;
                 if (a.Position.DistanceSquared(base.Mission.MainAgent.Position) < num * num && base.Mission.MainAgent.IsEnemyOf(a))
                 {
-                    CCMatchedCombatData ccdata = new CCMatchedCombatData(Agent.Main, a);
+                    new CCMatchedCombatData(Agent.Main, a);
                     a.SetMortalityState(Agent.MortalityState.Invulnerable);
                     Agent.Main.SetMortalityState(Agent.MortalityState.Invulnerable);
                 }
@@ -169,7 +157,7 @@ namespace CinematicCombat
                 float num = b.GetInteractionDistanceToUsable(base.Mission.MainAgent) + 3f;
                 if (b.Position.DistanceSquared(base.Mission.MainAgent.Position) < num * num && base.Mission.MainAgent.IsEnemyOf(b))
                 {
-                    CCKillmoveData ccdata = new CCKillmoveData(Agent.Main, b);
+                    new CCKillmoveData(Agent.Main, b);
                     b.SetMortalityState(Agent.MortalityState.Invulnerable);
                     Agent.Main.SetMortalityState(Agent.MortalityState.Invulnerable);
                 }
@@ -180,7 +168,7 @@ namespace CinematicCombat
         {
             if (Agent.Main != null)
             {
-                CCShieldTauntData ccdata = new CCShieldTauntData(Agent.Main);
+                new CCShieldTauntData(Agent.Main);
             }
         }
 
@@ -656,7 +644,7 @@ namespace CinematicCombat
             {
                 foreach (Agent aa in Mission.Current.Agents)
                 {
-                    CCKnockdownData ccdata = new CCKnockdownData(aa);
+                    new CCKnockdownData(aa);
 
                     if (aa != null && aa.IsActive() && !aa.HasMount && aa.GetCurrentAction(1).Name.Contains("knockdown") && !list.Contains(aa))
                     {
@@ -696,7 +684,7 @@ namespace CinematicCombat
 
                     if (Agent.Main != null && Agent.Main.IsActive() && (aa.Position.Distance(Agent.Main.Position)) <= 1.5f && base.Mission.MainAgent.IsEnemyOf(aa) && !Agent.Main.WieldedWeapon.IsEmpty)
                     {
-                        CCMercyKillData ccdata = new CCMercyKillData(aa, Agent.Main);
+                        new CCMercyKillData(aa, Agent.Main);
 
                         if (!Agent.Main.GetCurrentAction(1).Name.Contains("mercykill") && !Agent.Main.HasMount)
                         {
@@ -717,7 +705,7 @@ namespace CinematicCombat
                             CombatHitResultFlags.NormalHit, 0.5f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, Vec3.Up, blow.Direction, blow.GlobalPosition, Vec3.Zero, Vec3.Zero, new Vec3(aa.Position.X, aa.Position.Y, aa.Position.Z), Vec3.Up);
                             aa.CreateBloodBurstAtLimb(aa.Monster.SpineUpperBoneIndex, 0.5f);
                             MatrixFrame frame = Agent.Main.Frame;
-                            frame = frame.Advance(OCCASIONAL_TICK4);
+                            frame = frame.Advance(1.2f);
                             MatrixFrame frame2 = frame.Elevate(0.3f);
                             Mission.Current.Scene.CreateBurstParticle(ParticleSystemManager.GetRuntimeIdByName("psys_game_blood_sword_enter"), frame2);
                             aa.RegisterBlow(blow, ref collisionData);
@@ -737,7 +725,7 @@ namespace CinematicCombat
                             CombatHitResultFlags.NormalHit, 0.5f, 1f, 0f, 0f, 0f, 0f, 0f, 0f, Vec3.Up, blow.Direction, blow.GlobalPosition, Vec3.Zero, Vec3.Zero, new Vec3(aa.Position.X, aa.Position.Y, aa.Position.Z), Vec3.Up);
                             aa.CreateBloodBurstAtLimb(aa.Monster.SpineUpperBoneIndex, 0.5f);
                             MatrixFrame frame = Agent.Main.Frame;
-                            frame = frame.Advance(OCCASIONAL_TICK4);
+                            frame = frame.Advance(1.2f);
                             MatrixFrame frame2 = frame.Elevate(0.3f);
                             Mission.Current.Scene.CreateBurstParticle(ParticleSystemManager.GetRuntimeIdByName("psys_game_blood_sword_enter"), frame2);
                             aa.RegisterBlow(blow, ref collisionData);
@@ -746,7 +734,7 @@ namespace CinematicCombat
 
                     if (aa != null && Mission.Current.GetNearbyEnemyAgentCount(aa.Team, aa.Position.AsVec2, 1.8f) >= 1)
                     {
-                        CCMercyKillData ccdata = new CCMercyKillData(aa, Mission.Current.GetClosestEnemyAgent(aa.Team, aa.Position, 1.8f));
+                        new CCMercyKillData(aa, Mission.Current.GetClosestEnemyAgent(aa.Team, aa.Position, 1.8f));
 
                         if (aa != null && Mission.Current.GetClosestEnemyAgent(aa.Team, aa.Position, 1.8f) != null && Mission.Current.GetClosestEnemyAgent(aa.Team, aa.Position, 1.8f) != Agent.Main
                         && Mission.Current.GetClosestEnemyAgent(aa.Team, aa.Position, 1.8f).GetCurrentAction(1).Name.Contains("mercykill")
@@ -774,8 +762,6 @@ namespace CinematicCombat
         public void CinematicCombatActioncam()
         {
             float time = Mission.Current.CurrentTime;
-            float occasionalTickInterval = OCCASIONAL_TICK4;
-            float lastOccasionalTick = this._lastTick4;
 
             if (Agent.Main == null) return;
 
@@ -788,11 +774,11 @@ namespace CinematicCombat
                 startedActionCam = true;
             }
 
-            if (occasionalTickInterval < time - lastOccasionalTick)
+            if (ACTION_CAM_RESET_INTERVAL < time - this._lastActionCamReset)
             {
                 actionCam = false;
                 startedActionCam = false;
-                this._lastTick4 = Mission.Current.CurrentTime;
+                this._lastActionCamReset = Mission.Current.CurrentTime;
             }
         }
 
