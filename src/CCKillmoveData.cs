@@ -22,8 +22,7 @@ namespace CinematicCombat
             Agressor = aggressorAgent;
             Affected = affectedAgent;
             CinematicCombatSettings settings = GlobalSettings<CinematicCombatSettings>.Instance;
-            bool ActiveScene;
-            ActiveScene = Mission.Current != null && (Mission.Current.IsFieldBattle || Mission.Current.IsSiegeBattle || Mission.Current.SceneName.Contains("arena_") || Mission.Current.SceneName.Contains("bandit_") || Mission.Current.SceneName.Contains("hideout_") || Mission.Current.SceneName.Contains("village") || Mission.Current.SceneName.Contains("house")) && !Mission.Current.IsOrderMenuOpen && !MBCommon.IsPaused && Agressor != null;
+            bool ActiveScene = Mission.Current != null && (Mission.Current.IsFieldBattle || Mission.Current.IsSiegeBattle || Mission.Current.SceneName.Contains("arena_") || Mission.Current.SceneName.Contains("bandit_") || Mission.Current.SceneName.Contains("hideout_") || Mission.Current.SceneName.Contains("village") || Mission.Current.SceneName.Contains("house")) && !Mission.Current.IsOrderMenuOpen && !MBCommon.IsPaused && Agressor != null;
 
             if (ActiveScene)
             {
@@ -154,9 +153,6 @@ namespace CinematicCombat
                 {
                     if (Agressor.GetCurrentAction(1).Name.Contains("rotatedexecutioneridle") || Agressor.GetCurrentAction(1).Name.Contains("_custom"))
                     {
-                        Random rand = new Random();
-                        int num = rand.Next(0, 2);
-
                         Vec2 movementdirection = Agressor.GetMovementDirection();
                         Vec3 agressorposition = Agressor.Position;
                         bool CanSwitch = Affected != null && Affected.Position.Distance(Agressor.Position) <= 3f && (Affected.GetCurrentAction(1).Name.Contains("combat_" ) || Affected.GetCurrentAction(1).Name.Contains("custom_oh" )) && Affected != Agressor && !Affected.GetCurrentAction(1).Name.Contains("knockdown" );

@@ -15,7 +15,7 @@ namespace CinematicCombat
             Executor = executor;
             if (executor != null && executor != Agent.Main && executor.IsActive() && (affected == null || affected.Position.Distance(executor.Position) <= 1.8f && executor.IsEnemyOf(affected)))
             {
-                if (affected != null && !executor.WieldedWeapon.IsEmpty && !executor.GetCurrentAction(1).Name.Contains("mercykill") && !executor.HasMount && !executor.GetCurrentAction(0).Name.Contains("climb_") && !executor.IsUsingGameObject && !(affected.IsUsingGameObject))
+                if (affected != null && !executor.WieldedWeapon.IsEmpty && !executor.GetCurrentAction(1).Name.Contains("mercykill") && !executor.HasMount && !executor.GetCurrentAction(0).Name.Contains("climb_") && !executor.IsUsingGameObject && !affected.IsUsingGameObject)
                 {
                     if ((!executor.WieldedWeapon.IsEmpty && executor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Bow) || executor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Crossbow)
                     {
@@ -51,7 +51,7 @@ namespace CinematicCombat
             }
             if (executor != null && executor == Agent.Main && executor.IsActive() && affected.Position.Distance(executor.Position) <= 1.8f && executor.IsEnemyOf(affected))
             {
-                if (Input.IsPressed(InputKey.F) && (!executor.WieldedWeapon.IsEmpty && !executor.GetCurrentAction(1).Name.Contains("mercykill") && !executor.HasMount && !executor.GetCurrentAction(0).Name.Contains("climb_") && !executor.IsUsingGameObject && !(affected.IsUsingGameObject)))
+                if (Input.IsPressed(InputKey.F) && (!executor.WieldedWeapon.IsEmpty && !executor.GetCurrentAction(1).Name.Contains("mercykill") && !executor.HasMount && !executor.GetCurrentAction(0).Name.Contains("climb_") && !executor.IsUsingGameObject && !affected.IsUsingGameObject))
                 {
                     if (executor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Bow || executor.WieldedWeapon.CurrentUsageItem.WeaponClass == WeaponClass.Crossbow)
                     {

@@ -121,10 +121,8 @@ namespace CinematicCombat
 
 		private void CinematicCameraTick(float dt)
 		{
-			Vec3 eyeGlobalPosition = Agent.Main.GetEyeGlobalPosition();
 			{
 				float maximumRange = 2f;
-				Vec3 a = eyeGlobalPosition + Agent.Main.LookDirection * maximumRange;
 				float num = 0f;
 
 				if (num > maximumRange)
@@ -137,8 +135,7 @@ namespace CinematicCombat
 
 		private void CinematicCameraEntityTick(float dt)
 		{
-			bool flag = !this.positionLookingAt.IsValid;
-			if (flag)
+			if (!this.positionLookingAt.IsValid)
 			{
 				this.RemoveCinematicCameraEntity();
 			}
@@ -151,16 +148,12 @@ namespace CinematicCombat
 					float num = 2f;
 					Vec3 vec = Agent.Main.GetMovementDirection().ToVec3();
 					Vec3 vec2 = new Vec3(Agent.Main.Position.X + 2.2f, Agent.Main.Position.Y + 0.1f, Agent.Main.Position.Z + 0.6f);
-					Vec3 vec3 = new Vec3(Agent.Main.Position.X + 2f, Agent.Main.Position.Y, Agent.Main.Position.Z);
-					float rotationInRadians = 0f;
 					this.cinematicCamera.SetLocalPosition(vec2 + vec * num);
 					if (Agent.Main.Position.Distance(cinematicCamera.GlobalPosition) <= 1.7f || Agent.Main.Position.Distance(cinematicCamera.GlobalPosition) >= 3.2f)
 					{
 						float num2 = 2f;
 						Vec3 vec4 = Agent.Main.GetMovementDirection().ToVec3();
 						Vec3 vec5 = new Vec3(Agent.Main.Position.X, Agent.Main.Position.Y, Agent.Main.Position.Z + 0.6f);
-						Vec3 vec6 = new Vec3(Agent.Main.Position.X + 2f, Agent.Main.Position.Y, Agent.Main.Position.Z);
-						float rotationInRadians2 = 0f;
 						this.cinematicCamera.SetLocalPosition(vec5 + vec4 * num2);
 					}
 				}
@@ -169,8 +162,6 @@ namespace CinematicCombat
 				{
 					Vec2 movementDirection = Agent.Main.GetMovementDirection();
 					Vec3 position = Agent.Main.GetEyeGlobalPosition();
-					float num2 = 0.4f;
-					float rotationInRadians = 0f;
 					Vec3 position2 = position - movementDirection.ToVec3() * 1.75f;
 					this.cinematicCamera.SetLocalPosition(position2);
 				}
@@ -179,8 +170,7 @@ namespace CinematicCombat
 
 		private void RemoveCinematicCameraEntity()
 		{
-			bool flag = this.cinematicCamera != null;
-			if (flag)
+			if (this.cinematicCamera != null)
 			{
 				this.cinematicCamera.RemoveAllChildren();
 				this.cinematicCamera.Remove(0);
@@ -189,8 +179,7 @@ namespace CinematicCombat
 		}
 		private void SetupCinematicCameraEntity()
 		{
-			bool flag = this.cinematicCamera == null;
-			if (flag)
+			if (this.cinematicCamera == null)
 			{
 				this.cinematicCamera = GameEntity.Instantiate(Mission.Current.Scene, "CinematicCombatCameraMercy", false);
 
