@@ -14,8 +14,7 @@ namespace CinematicCombat
         {
             Agressor = aggressorAgent;
             Affected = affectedAgent;
-            bool ActiveScene;
-            ActiveScene = Mission.Current != null && (Mission.Current.IsFieldBattle || Mission.Current.IsSiegeBattle || Mission.Current.SceneName.Contains("arena_") || Mission.Current.SceneName.Contains("bandit_") || Mission.Current.SceneName.Contains("hideout_") || Mission.Current.SceneName.Contains("village") || Mission.Current.SceneName.Contains("house")) && !Mission.Current.IsOrderMenuOpen && !MBCommon.IsPaused && Agressor != null;
+            bool ActiveScene = Mission.Current != null && (Mission.Current.IsFieldBattle || Mission.Current.IsSiegeBattle || Mission.Current.SceneName.Contains("arena_") || Mission.Current.SceneName.Contains("bandit_") || Mission.Current.SceneName.Contains("hideout_") || Mission.Current.SceneName.Contains("village") || Mission.Current.SceneName.Contains("house")) && !Mission.Current.IsOrderMenuOpen && !MBCommon.IsPaused && Agressor != null;
 
             if (ActiveScene)
             {

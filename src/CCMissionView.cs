@@ -28,7 +28,7 @@ namespace CinematicCombat
 			}
 		}
 
-		public void ActivateNemesis(Agent agent, int actionID)
+		public void ShowMercyKillPrompt(Agent agent, int actionID)
 		{
 			if (_promptedAgent != agent)
 			{

@@ -101,11 +101,11 @@ namespace CinematicCombat
                     CinematicCombatResetKillmovePossibility();
                 }
 
-                bool playerIsOnFoot = Mission.Current != null && (Mission.Current.IsFieldBattle || Mission.Current.IsSiegeBattle ||
+                bool isBattleScene = Mission.Current != null && (Mission.Current.IsFieldBattle || Mission.Current.IsSiegeBattle ||
                     base.Mission.HasMissionBehavior<ArenaAgentStateDeciderLogic>() || Mission.Current.SceneName.Contains("bandit_") ||
                     Mission.Current.SceneName.Contains("hideout_") || Mission.Current.SceneName.Contains("village") || Mission.Current.SceneName.Contains("house")) && !Mission.Current.IsOrderMenuOpen;
 
-                if (playerIsOnFoot)
+                if (isBattleScene)
                 {
                     CCRestoreMortality();
                     CinematicCombatFinishAnimation();
@@ -688,7 +688,7 @@ namespace CinematicCombat
 
                         if (!Agent.Main.GetCurrentAction(1).Name.Contains("mercykill") && !Agent.Main.HasMount)
                         {
-                            missionView.ActivateNemesis(Agent.Main, 1);
+                            missionView.ShowMercyKillPrompt(Agent.Main, 1);
                         }
 
                         if (Agent.Main.GetCurrentAction(1).Name.Contains("mercykill")

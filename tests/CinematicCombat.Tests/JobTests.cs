@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CinematicCombat.Tests
 {
-    // One test a job of shared/PLAN.md, in its order.
+    // One test a job of the module.
     public class JobTests
     {
         [Fact]
